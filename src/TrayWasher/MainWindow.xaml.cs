@@ -70,5 +70,16 @@ namespace TrayWasher
         {
             _viewModel.Init();
         }
+
+        /// <summary>
+        /// Hands the chosen status to the view model, where it waits for an authenticated Apply.
+        /// Also runs during InitializeComponent for the pre-selected item, so the item is read
+        /// from the sender.
+        /// </summary>
+        private void StatusForPushArmChange(object sender, SelectionChangedEventArgs e)
+        {
+            var item = (ComboBoxItem)((ComboBox)sender).SelectedItem;
+            _viewModel.ChangePendingStatusThatArmPushes(item.Content.ToString());
+        }
     }
 }

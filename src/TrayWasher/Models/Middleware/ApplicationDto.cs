@@ -1,0 +1,10 @@
+namespace TrayWasher.Models.Middleware
+{
+    /// <summary>
+    /// One application a user may use.
+    /// </summary>
+    public class ApplicationDto
+    {
+        public string Name { get; set; }
+    }
+}
