@@ -88,10 +88,9 @@ public partial class App : Application
     {
         using (SentrySdk.Init(o =>
         {
-            // Tell Sentry which DSN to use. Sentry will automatically load DSN from
-            // environment variable "SENTRY_DSN", so this is optional.
-            // Alternatively, you can set the DSN after init by using SentrySdk.BindClient().
-            o.Dsn = "YOUR_SENTRY_DSN";
+            // The DSN comes from the environment variable "SENTRY_DSN" when it is set; an empty
+            // DSN turns Sentry off.
+            o.Dsn = Environment.GetEnvironmentVariable("SENTRY_DSN") ?? "";
 
             // When debug is enabled, the Sentry client will emit detailed debugging information to the console.
             // This might be helpful, or might interfere with the normal operation of your application.
