@@ -56,11 +56,11 @@ namespace TrayWasher.Tests
         }
 
         [Fact]
-        public void MoreThan125RegistersIsAnIllegalDataValue()
+        public async Task MoreThan125RegistersIsAnIllegalDataValue()
         {
             _modBus.ReadHoldingRegister(1, 1, 0, 126);
 
-            Assert.Equal(ModBusMasterService.excIllegalDataVal, _exception.Task.Result.Exception);
+            Assert.Equal(ModBusMasterService.excIllegalDataVal, (await _exception.Task.WaitAsync(Timeout)).Exception);
         }
 
         public void Dispose()

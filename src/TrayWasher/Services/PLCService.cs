@@ -9,6 +9,7 @@ namespace TrayWasher.Services
     public class PLCService : IPLCService
     {
         #region Fields
+        private const ushort TransactionId = 1;
         private const byte ControllerUnit = 1;
         private const ushort TrayStatusRegister = 0;
 
@@ -33,7 +34,7 @@ namespace TrayWasher.Services
 
         public void UpdateControllerTrayStatus(int status)
         {
-            _modBusMasterService.WriteSingleRegister(ControllerUnit, ControllerUnit, TrayStatusRegister, status);
+            _modBusMasterService.WriteSingleRegister(TransactionId, ControllerUnit, TrayStatusRegister, status);
             _logger.LogMessage($"Sent PLC: {status}");
         }
         #endregion
