@@ -2,7 +2,7 @@ using System.Xml.Serialization;
 using System;
 
 /// <summary>
-/// One decoded symbol. Data is an integer attribute, so text in data makes deserialization throw.
+/// One decoded symbol. Data is the decoded text, as read.
 /// Child elements default to instances, never null.
 /// </summary>
 [XmlRoot(ElementName = "decode")]
@@ -11,7 +11,7 @@ public class Decode
     [XmlAttribute(AttributeName = "dId")]
     public int DId { get; set; }
     [XmlAttribute(AttributeName = "data")]
-    public int Data { get; set; }
+    public string Data { get; set; }
     [XmlAttribute(AttributeName = "xc")]
     public int Xc { get; set; }
     [XmlAttribute(AttributeName = "yc")]

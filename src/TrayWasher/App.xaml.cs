@@ -107,6 +107,7 @@ public partial class App : Application
             {
                 MessageBox.Show("The Tray Washer application is already running.  To start a new instance, please first close the currently running instance.", "Multiple Instances Running", MessageBoxButton.OK);
                 Shutdown();
+                return;
             }
         }
         var window = _serviceProvider?.GetService<MainWindow>();

@@ -94,6 +94,26 @@ namespace TrayWasher.Tests
             Assert.Equal("Error", (await _error.Task.WaitAsync(Timeout)).Status);
         }
 
+        [Fact]
+        public async Task AScannerThatDropsTheConnectionEndsItsListener()
+        {
+            var connected = new TaskCompletionSource();
+            _scanner.ScannerConnected += (sender, e) =>
+            {
+                if (e.Message.StartsWith("Successfully connected")) connected.TrySetResult();
+            };
+            await using var scanner = await HttpPeer.Start(async context =>
+            {
+                await context.WebSockets.AcceptWebSocketAsync();
+                await connected.Task;
+                context.Abort();
+            });
+
+            await _scanner.ConnectAndSetupListener(scanner.Url.Replace("http:", "ws:") + "scanner/1", 1).WaitAsync(Timeout);
+
+            Assert.Equal("Socket Error", (await _error.Task.WaitAsync(Timeout)).Status);
+        }
+
         public async Task DisposeAsync()
         {
             _scanner.IsScanning = false;

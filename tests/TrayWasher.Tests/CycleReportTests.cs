@@ -38,6 +38,16 @@ namespace TrayWasher.Tests
         }
 
         [Fact]
+        public void ADecodeWithTextDataKeepsTheReport()
+        {
+            var report = Read(
+                "<cycleReport><outData>AB1234567890</outData><cycleIpReports><ipReport><xmReport>" +
+                "<decode data=\"AB1234567890\"/></xmReport></ipReport></cycleIpReports></cycleReport>");
+
+            Assert.Equal("AB1234567890", Assert.Single(report.CycleIpReports.IpReport).XmReport.Decode.Data);
+        }
+
+        [Fact]
         public void AnEmptyReportHasNoOutDataAndEmptySections()
         {
             var report = Read("<cycleReport/>");

@@ -63,6 +63,59 @@ namespace TrayWasher.Tests
             Assert.Equal(ModBusMasterService.excIllegalDataVal, (await _exception.Task.WaitAsync(Timeout)).Exception);
         }
 
+        [Fact]
+        public async Task AnExceptionReplyToAnInputRegisterReadRaisesOnExceptionAndLeavesTheValue()
+        {
+            _peer.Reply = request => ModBusPeer.Answer(request, 4 + 128, ModBusMasterService.excIllegalDataAdr);
+            var value = 5;
+
+            _modBus.ReadInputRegister(3, 1, 0, 1, ref value);
+
+            Assert.Equal(5, value);
+            Assert.Equal(((ushort)3, (byte)4, ModBusMasterService.excIllegalDataAdr), await _exception.Task.WaitAsync(Timeout));
+        }
+
+        [Fact]
+        public async Task AnInputRegisterReadAfterThePLCClosedTheConnectionReportsTheConnectionLost()
+        {
+            _peer.Reply = request => ModBusPeer.Answer(request, 4, 2, 0x01, 0x2C);
+            var value = 0;
+            _modBus.ReadInputRegister(1, 1, 0, 1, ref value);
+
+            _peer.Dispose();
+            value = 0;
+            _modBus.ReadInputRegister(2, 1, 0, 1, ref value);
+
+            Assert.Equal(0, value);
+            Assert.Equal(ModBusMasterService.excExceptionConnectionLost, (await _exception.Task.WaitAsync(Timeout)).Exception);
+        }
+
+        [Fact]
+        public async Task APendingReadWhenThePLCClosesTheConnectionReportsTheConnectionLostAndNoData()
+        {
+            var responses = 0;
+            _modBus.OnResponseData += (id, unit, function, data) => responses++;
+
+            _modBus.ReadHoldingRegister(1, 1, 0, 1);
+            Assert.True(_peer.Requests.TryTake(out _, 5000));
+            _peer.Dispose();
+
+            Assert.Equal(ModBusMasterService.excExceptionConnectionLost, (await _exception.Task.WaitAsync(Timeout)).Exception);
+            Assert.Equal(0, responses);
+        }
+
+        [Fact]
+        public void AfterDisconnectTheMasterIsNotConnectedAndAReadLeavesTheValue()
+        {
+            _modBus.Disconnect();
+            var value = 5;
+
+            _modBus.ReadInputRegister(1, 1, 0, 1, ref value);
+
+            Assert.False(_modBus.connected);
+            Assert.Equal(5, value);
+        }
+
         public void Dispose()
         {
             _modBus.Dispose();

@@ -129,13 +129,13 @@ namespace TrayWasher.Services
         /// <summary>
         /// Each iteration assembles one complete WebSocket message, possibly over several receives
         /// of up to 2048 bytes, before handing it on. A failed message is reported, and the loop
-        /// goes on to the next one.
+        /// goes on to the next one while the socket stays open.
         /// </summary>
         public async Task SetupListener(ClientWebSocket socket, int scannerNumber)
         {
             var buffer = new ArraySegment<byte>(new byte[2048]);
 
-            while (IsScanning)
+            while (IsScanning && socket.State == WebSocketState.Open)
             {
                 using (var ms = new MemoryStream())
                 {

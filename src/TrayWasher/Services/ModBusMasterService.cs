@@ -55,14 +55,13 @@ namespace TrayWasher.Services
         private static bool _no_sync_connection = false;
 
         /// <summary>
-        /// tcpAsyCl carries requests whose replies arrive later through OnResponseData. tcpSynCl
-        /// does blocking request and reply for reads that return a value. Each socket has its own
-        /// receive buffer.
+        /// tcpAsyCl carries requests whose replies arrive later through OnResponseData, each read
+        /// into a buffer of its own. tcpSynCl does blocking request and reply for reads that
+        /// return a value, into its own receive buffer.
         /// </summary>
         private Socket tcpAsyCl;
         private Socket tcpSynCl;
 
-        private byte[] tcpAsyClBuffer = new byte[2048];
         private byte[] tcpSynClBuffer = new byte[2048];
 
         /// <summary>
@@ -159,7 +158,7 @@ namespace TrayWasher.Services
 
                 _connected = true;
             }
-            catch (IOException ex)
+            catch (Exception ex)
             {
                 _connected = false;
                 throw ex;
@@ -172,6 +171,7 @@ namespace TrayWasher.Services
         public void Disconnect()
         {
             this.Dispose();
+            _connected = false;
         }
 
         ~ModBusMasterService()
@@ -180,11 +180,16 @@ namespace TrayWasher.Services
         }
 
         /// <summary>
-        /// Shutdown errors are ignored so Close still runs. Both fields are nulled, after which
-        /// CallException returns early.
+        /// Shutdown errors are ignored so Close still runs. Both fields are nulled before the
+        /// sockets close, so CallException and the callbacks that the close completes return early.
         /// </summary>
         public void Dispose()
         {
+            var tcpAsyCl = this.tcpAsyCl;
+            var tcpSynCl = this.tcpSynCl;
+            this.tcpAsyCl = null;
+            this.tcpSynCl = null;
+
             if (tcpAsyCl != null)
             {
                 if (tcpAsyCl.Connected)
@@ -197,9 +202,8 @@ namespace TrayWasher.Services
                     {
                         // ignored
                     }
-                    tcpAsyCl.Close();
                 }
-                tcpAsyCl = null;
+                tcpAsyCl.Close();
             }
             
             if (tcpSynCl != null)
@@ -214,15 +218,15 @@ namespace TrayWasher.Services
                     {
                         // ignored
                     }
-                    tcpSynCl.Close();
                 }
-                tcpSynCl = null;
+                tcpSynCl.Close();
             }
         }
 
         /// <summary>
         /// Returns without raising the event when a needed socket is missing. A lost connection
-        /// clears both socket references, so later failures raise nothing until Connect runs again.
+        /// closes both sockets and clears their references, so later failures raise nothing until
+        /// Connect runs again.
         /// </summary>
         internal void CallException(ushort id, byte unit, byte function, byte exception)
         {
@@ -233,8 +237,7 @@ namespace TrayWasher.Services
             //Connection lost with host
             if (exception == excExceptionConnectionLost)
             {
-                tcpSynCl = null;
-                tcpAsyCl = null;
+                Dispose();
             }
 
             if (OnException != null)
@@ -294,7 +297,8 @@ namespace TrayWasher.Services
             // Blocks for up to timeout ms on each of the send and the receive. With one register
             // the two data bytes are big-endian, e.g. 0x01 0x2C gives 300.
             var response = WriteSyncData(bytes, id);
-            registerValue = BytesToUInt16(response);
+            if (response != null)
+                registerValue = BytesToUInt16(response);
         }
 
         /// <summary>
@@ -514,7 +518,7 @@ namespace TrayWasher.Services
         {
             // The first Receive is taken as the whole reply, so the reply must arrive in one
             // segment of at most 2048 bytes.
-            if (tcpSynCl!.Connected)
+            if (tcpSynCl != null && tcpSynCl.Connected)
             {
                 try
                 {
@@ -527,7 +531,10 @@ namespace TrayWasher.Services
 
                     // Listen if connection is closed (-> receive zero bytes).
                     if (recv == 0)
+                    {
                         CallException(id, unit, write_data[7], excExceptionConnectionLost);
+                        return null;
+                    }
 
                     // The exception code of an exception reply is at byte 8.
                     if (function > excExceptionOffset)
@@ -570,14 +577,22 @@ namespace TrayWasher.Services
         /// </summary>
         private void OnSend(IAsyncResult result)
         {
-            tcpAsyCl.EndSend(result);
-            if (!result.IsCompleted)
-            {  //Connection lost or timeout
-                CallException(0xffff, excExceptionTimeout, 0xff, excSendFailt);
-                return;
-            }
+            try
+            {
+                tcpAsyCl.EndSend(result);
+                if (!result.IsCompleted)
+                {  //Connection lost or timeout
+                    CallException(0xffff, excExceptionTimeout, 0xff, excSendFailt);
+                    return;
+                }
 
-            tcpAsyCl.BeginReceive(tcpAsyClBuffer, 0, tcpAsyClBuffer.Length, SocketFlags.None, OnReceive, tcpAsyCl);
+                var buffer = new byte[2048];
+                tcpAsyCl.BeginReceive(buffer, 0, buffer.Length, SocketFlags.None, OnReceive, buffer);
+            }
+            catch (Exception)
+            {
+                CallException(0xff, 0xff, 0xff, excExceptionConnectionLost);
+            }
         }
 
         /// <summary>
@@ -587,16 +602,21 @@ namespace TrayWasher.Services
         private void OnReceive(IAsyncResult result)
         {
             if (tcpAsyCl == null) return;
+            var tcpAsyClBuffer = (byte[])result.AsyncState;
             try
             {
-                tcpAsyCl.EndReceive(result);
-                if (!result.IsCompleted)
+                if (tcpAsyCl.EndReceive(result) == 0)
                 {
-                    //Connection lost or timeout
+                    //Connection lost
                     CallException(0xff, 0xff, 0xff, excExceptionConnectionLost);
+                    return;
                 }
             }
-            catch (Exception) { };
+            catch (Exception)
+            {
+                CallException(0xff, 0xff, 0xff, excExceptionConnectionLost);
+                return;
+            }
 
             // The transaction id is read back so handlers can match this reply to the id given
             // with the request.

@@ -467,6 +467,7 @@ namespace TrayWasher.ViewModels
                 var retryCount = 10;
                 var currentTry = 0;
                 var interval = 2000;
+                var connected = false;
 
                 AddToLog("Connection lost - attempting to reconnect...", true);
 
@@ -477,7 +478,7 @@ namespace TrayWasher.ViewModels
                     AddToLog($"Connection retry attempt {currentTry + 1}...", true);
                     currentTry++;
 
-                    var connected = ConnectToTrashWasher();
+                    connected = ConnectToTrashWasher();
 
                     if (!connected)
                     {
@@ -494,7 +495,7 @@ namespace TrayWasher.ViewModels
                     }
                 }
 
-                if (currentTry == 10)
+                if (!connected)
                 {
                     AddToLog("Connection to PLC was lost - unable to connect...", true);
                 }
@@ -625,7 +626,8 @@ namespace TrayWasher.ViewModels
                     _middlewareTrayWasherService.LogEvent(new LogEvent("Good", "barcode", e.Barcode));
                 });
 
-                ProcessUsableTray(e);
+                if (!ProcessUsableTray(e))
+                    return;
                 UpdateUIForGoodScan(e);
                 ShouldActivateArm("Good");
             }
@@ -721,18 +723,20 @@ namespace TrayWasher.ViewModels
             SetBarcodeDisplayColor("#FFF31B1B");
         }
 
-        private void ProcessUsableTray(ValidScanReceivedEventArgs e)
+        private bool ProcessUsableTray(ValidScanReceivedEventArgs e)
         {
-            // A failed return goes through the error path, which sets the lane to Invalid.
+            // A failed return goes through the error path, which sets the lane to Invalid, and
+            // the tray is not handled as Good.
             var success = _middlewareTrayWasherService.ReturnTrayAtWasher(e.Barcode);
 
             if (!success)
             {
                 OnErrorOccurred(this, new TrayWasherErrorEventArgs("INVALID", "Failed to post tray status/data to NAV"));
-                return;
+                return false;
             }
 
             LastBarcodeScanned = "GOOD";
+            return true;
         }
 
         private void ShouldActivateArm(string currentTrayStatus)
