@@ -75,7 +75,7 @@ namespace TrayWasher.ViewModels
             bool authenticated;
             try
             {
-                authenticated = GetCredentialsAsync(Username, Password);
+                authenticated = ValidateCredentials(Username, Password);
             }
             catch (Exception e)
             {
@@ -104,7 +104,7 @@ namespace TrayWasher.ViewModels
         }
 
         /// <summary>
-        /// Fire off succesffull authentication event
+        /// Fire off successful authentication event
         /// </summary>
         public void UserIsValidatedEvent()
         {
@@ -115,7 +115,7 @@ namespace TrayWasher.ViewModels
         /// <summary>
         /// Send request to middleware to validate credentials
         /// </summary>
-        public bool GetCredentialsAsync(string username, SecureString password)
+        public bool ValidateCredentials(string username, SecureString password)
         {
             // Blocks until Login returns. NetworkCredential turns the SecureString into the plain
             // string the request needs.

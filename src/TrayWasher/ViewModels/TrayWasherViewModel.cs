@@ -49,7 +49,7 @@ namespace TrayWasher.ViewModels
             get => _statusThatArmPushes;
             set
             {
-                _ = SetProperty(ref _statusThatArmPushes, value);
+                SetProperty(ref _statusThatArmPushes, value);
             }
         }
 
@@ -314,7 +314,7 @@ namespace TrayWasher.ViewModels
             SetupCounters();
 
             // Scanners are connected only when the controller connection succeeds.
-            var connected = ConnectToTrashWasher();
+            var connected = ConnectToTrayWasher();
 
             if (connected)
                 ConnectAndListenToScanners();
@@ -358,7 +358,7 @@ namespace TrayWasher.ViewModels
         /// <summary>
         /// Connect to the tray washer controller
         /// </summary>
-        private bool ConnectToTrashWasher()
+        private bool ConnectToTrayWasher()
         {
             try
             {
@@ -428,7 +428,7 @@ namespace TrayWasher.ViewModels
         }
 
         /// <summary>
-        /// On succesffull authentication
+        /// On successful authentication
         /// </summary>
         private void OnUserValidated(object sender, UserIsValidatedEventArgs e)
         {
@@ -452,11 +452,11 @@ namespace TrayWasher.ViewModels
         {
             LogCounts("ModBusException");
             // PLC Connection 
-            if (exception == 0xFE || exception == 0xFF)
+            if (exception == ModBusMasterService.excExceptionConnectionLost || exception == ModBusMasterService.excExceptionTimeout)
             {
-                // Only exception codes 0xFE and 0xFF reach this reconnect path; every code, these
-                // included, is also logged below as a general ModBus exception. Non-forced log
-                // lines are suppressed until reconnected.
+                // Only the connection-lost and timeout codes reach this reconnect path; every
+                // code, these included, is also logged below as a general ModBus exception.
+                // Non-forced log lines are suppressed until reconnected.
                 _pauseLog = true;
 
                 DisableScanning();
@@ -478,7 +478,7 @@ namespace TrayWasher.ViewModels
                     AddToLog($"Connection retry attempt {currentTry + 1}...", true);
                     currentTry++;
 
-                    connected = ConnectToTrashWasher();
+                    connected = ConnectToTrayWasher();
 
                     if (!connected)
                     {
@@ -642,7 +642,7 @@ namespace TrayWasher.ViewModels
                 AddToLog(ex.Message ?? "", false);
 
                 _controllerService.UpdateControllerTrayStatus((int)LaneStatus.Invalid);
-                Sentry.SentrySdk.CaptureException(ex);
+                SentrySdk.CaptureException(ex);
             }
         }
 
