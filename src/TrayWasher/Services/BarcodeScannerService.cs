@@ -238,7 +238,7 @@ namespace TrayWasher.Services
 
                 if (IsNoRead())
                 {
-                    OnInvalidScanReceived(CreateInvalidArguements($"No read detected - Scanner 1: {scanner1Barcode} - Scanner 2: {scanner2Barcode}", "No Read"));
+                    OnInvalidScanReceived(CreateInvalidArguments($"No read detected - Scanner 1: {scanner1Barcode} - Scanner 2: {scanner2Barcode}", "No Read"));
                     ClearBarcodes();
                 }
                 else if (IsMatch())
@@ -257,19 +257,19 @@ namespace TrayWasher.Services
                         }
                         else
                         {
-                            OnInvalidScanReceived(CreateInvalidArguements("Invalid tray barcode - contains non-numeric characters - Barcode: " + scanner1Barcode, "Invalid"));
+                            OnInvalidScanReceived(CreateInvalidArguments("Invalid tray barcode - contains non-numeric characters - Barcode: " + scanner1Barcode, "Invalid"));
                             ClearBarcodes();
                         }
                     }
                     else
                     {
-                        OnInvalidScanReceived(CreateInvalidArguements("Invalid tray barcode - length does not equal (9) - Barcode: " + scanner1Barcode, "Invalid"));
+                        OnInvalidScanReceived(CreateInvalidArguments("Invalid tray barcode - length does not equal (9) - Barcode: " + scanner1Barcode, "Invalid"));
                         ClearBarcodes();
                     }
                 }
                 else
                 {
-                    OnInvalidScanReceived(CreateInvalidArguements($"Invalid tray barcode - barcodes do not match - Scanner 1: {scanner1Barcode} - Scanner 2: {scanner2Barcode}", "Mismatch"));
+                    OnInvalidScanReceived(CreateInvalidArguments($"Invalid tray barcode - barcodes do not match - Scanner 1: {scanner1Barcode} - Scanner 2: {scanner2Barcode}", "Mismatch"));
                     ClearBarcodes();
                 }
             }
@@ -315,7 +315,7 @@ namespace TrayWasher.Services
             scanner2Barcode = "";
         }
 
-        private InvalidScanReceivedEventArgs CreateInvalidArguements(string message, string status)
+        private InvalidScanReceivedEventArgs CreateInvalidArguments(string message, string status)
         {
             return new InvalidScanReceivedEventArgs(message, scanner1Barcode, scanner2Barcode, status);
         }
@@ -334,7 +334,7 @@ namespace TrayWasher.Services
         {
             if (barcode.Length > 0)
             {
-                if (barcode.Contains('\\')) return barcode.Substring(0, barcode.LastIndexOf('\\') - 0);
+                if (barcode.Contains('\\')) return barcode.Substring(0, barcode.LastIndexOf('\\'));
 
             }
             return barcode;

@@ -41,7 +41,7 @@ namespace TrayWasher.Services
         /// back as 131. Subtracting 128 recovers the requested function.
         /// </summary>
         private const byte excExceptionOffset = 128;
-        private const byte excSendFailt = 100;
+        private const byte excSendFailed = 100;
 
         // Variables
         private static ushort _timeout = 500;
@@ -582,7 +582,7 @@ namespace TrayWasher.Services
                 tcpAsyCl.EndSend(result);
                 if (!result.IsCompleted)
                 {  //Connection lost or timeout
-                    CallException(0xffff, excExceptionTimeout, 0xff, excSendFailt);
+                    CallException(0xffff, excExceptionTimeout, 0xff, excSendFailed);
                     return;
                 }
 
@@ -621,8 +621,8 @@ namespace TrayWasher.Services
             // The transaction id is read back so handlers can match this reply to the id given
             // with the request.
             ushort t_id = SwapUInt16(BitConverter.ToUInt16(tcpAsyClBuffer, 0));
-            byte unit = (byte)tcpAsyClBuffer[6];
-            byte function = (byte)tcpAsyClBuffer[7];
+            byte unit = tcpAsyClBuffer[6];
+            byte function = tcpAsyClBuffer[7];
             byte[] data;
 
             // Compose package
@@ -633,8 +633,8 @@ namespace TrayWasher.Services
             }
             else
             {
-                data = new byte[(int)tcpAsyClBuffer[8]];
-                Array.Copy(tcpAsyClBuffer, 9, data, 0,(int)tcpAsyClBuffer[8]);
+                data = new byte[tcpAsyClBuffer[8]];
+                Array.Copy(tcpAsyClBuffer, 9, data, 0, tcpAsyClBuffer[8]);
             }
 
             //Exception
@@ -659,10 +659,10 @@ namespace TrayWasher.Services
             }
             // The result is always big-endian, high byte first, e.g. 300 gives 0x01 0x2C.
             if (BitConverter.IsLittleEndian)
-                // convert big endian to little endian
+                // reverse the little-endian bytes into big-endian order
                 return BitConverter.GetBytes(value).Reverse().ToArray();
             
-            // it's already in little endian (no change necessary)
+            // already big-endian (no change necessary)
             return BitConverter.GetBytes(value);
         }
 
