@@ -51,7 +51,6 @@ public partial class App : Application
         services.AddScoped<IMiddlewareTrayWasherService, MiddlewareTrayWasherService>();
         services.AddScoped<IAuthenticationViewModel, ViewModels.AuthenticationViewModel>();
         services.AddScoped<IAuthenticationService, AuthenticationService>();
-        services.AddScoped<IMiddlewareTrayWasherService, MiddlewareTrayWasherService>();
         services.AddSingleton<ILogService, LogService>();
         if (mockPLC)
         {
